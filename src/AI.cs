@@ -49,6 +49,14 @@ public class AI: MonoBehaviour {
 
 	Material m_reloadMaterial;
 
+	void Start() {
+		m_controller = (CharacterController)GetComponent(typeof(CharacterController));
+		m_lineRenderer = (LineRenderer)GetComponent(typeof(LineRenderer));
+		m_audioSource = (AudioSource)GetComponent(typeof(AudioSource));
+		m_pathFinder = (AiPathFinder)GetComponent(typeof(AiPathFinder));
+		m_reloadMaterial = ((MeshRenderer)GetComponentInChildren(typeof(MeshRenderer))).material;
+	}
+
 	void OnControllerColliderHit(ControllerColliderHit hit) {
 		Player p = (Player)hit.gameObject.GetComponent(typeof(Player));
 		if (p) {

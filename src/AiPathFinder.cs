@@ -1,13 +1,6 @@
 using UnityEngine;
 using System.Collections;
 
-public enum AiSearchState {
-	NoTarget,
-	Searching,
-	Success,
-	Failure
-};
-
 /// <summary>
 /// A* search from this object's position, spread over FixedUpdate calls with at most
 /// m_maxFrameIterations expansions each. This keeps long searches from stalling a single frame.

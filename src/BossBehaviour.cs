@@ -11,7 +11,7 @@ public class BossBehaviour : MonoBehaviour {
 		if (!bli)
 			return;
 
-		if (bli.GetState() == LevelState.Complete)
+		if (bli.GetState() != LevelState.Playing)
 			return;
 
 		m_angle += m_rotationSpeed * Time.deltaTime;
@@ -37,7 +37,7 @@ public class BossBehaviour : MonoBehaviour {
 			}
 
 			// Emitters are stopped first, then the boss is hidden and replaced by the death
-			// effect. Victory is requested once, since the level state is Complete afterwards.
+			// effect. Victory is requested once, since the level state is DelayVictory afterwards.
 			this.gameObject.active = false;
 			GameObject.Instantiate(m_deathFx, transform.position, Quaternion.identity);
 			

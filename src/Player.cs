@@ -50,6 +50,15 @@ public class Player : MonoBehaviour
 		HandleAim();
 	}
 	
+	void Start ()
+	{
+		m_controller = (CharacterController) GetComponent(typeof(CharacterController));
+		m_lineRenderer = (LineRenderer) GetComponent(typeof(LineRenderer));
+		m_audioSource = (AudioSource) GetComponent(typeof(AudioSource));
+		m_levelInfo = (LevelInfo) FindObjectOfType(typeof(LevelInfo));
+		m_reloadMaterial = ((MeshRenderer) GetComponentInChildren(typeof(MeshRenderer))).material;
+	}
+	
 	// Private
 	private void HandleAim()
 	{
