@@ -90,6 +90,8 @@ public class GameTests
     {
         ToLevel();
         Unlock(1);
+        Game.UnlockNextLevel();
+        Assert.Equal(1, Game.GetMaxLevel());
         Begin(true);
         Do("hold Escape 0.1");
         Assert.False(Find<Player>());
@@ -196,6 +198,9 @@ public class GameTests
         ToLevel();
         Assert.Contains("GameInfo (Clone): play one shot enemy death", Shoot(true));
         Assert.NotNull(Named("Award Point blank! (Clone)"));
+        Game.CheckAward(6, Vector3.zero);
+        Assert.Single(Engine.objects, g => g.name.StartsWith("Award P"));
+        Assert.Null(Named("Award Long shot! (Clone)"));
     }
 
     [Fact]

@@ -53,6 +53,13 @@ public class PathAndLineTests
         }
         path = Search(finder, new Vector3(10, 1, -9));
         Assert.Equal(new[] { new Vector3(0, 1, 6), new Vector3(5, 1, 3), new Vector3(5, 1, -3) }, path.ToArray());
+
+        // From inside the walls no step can be taken at all.
+        e.transform.position = new Vector3(10, 1, -9);
+        finder.FindPathTo(new Vector3(0, 1, -8));
+        Engine.Frame();
+        Engine.Frame();
+        Assert.Equal(AiSearchState.Failure, finder.GetState());
     }
 
     static Vector3 Map(GUI.Record r, float x, float y) { return r.matrix.MultiplyPoint(new Vector3(r.rect.x + x, r.rect.y + y, 0)); }

@@ -63,13 +63,10 @@ namespace UnityEngine
 
     public class GUISkin : Object
     {
-        public GUIStyle GetStyle(string styleName) { return new GUIStyle { name = styleName }; }
+        public GUIStyle GetStyle(string styleName) { return new GUIStyle(); }
     }
 
-    public class GUIStyle
-    {
-        public string name;
-    }
+    public class GUIStyle { }
 
     public class Texture2D : Object
     {

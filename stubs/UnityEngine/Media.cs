@@ -10,14 +10,12 @@ namespace UnityEngine
         public static int height { get { return 600; } }
     }
 
-    // Looks straight down -y, with the screen's up along +z; orthographicSize is half the view's height.
+    // Looks straight down -y, with the screen's up along +z; the view is 20 units high.
     public class Camera : Component
     {
-        public float orthographicSize = 10;
-
         public static Camera main { get { return (Camera) Object.FindObjectOfType(typeof(Camera)); } }
 
-        float unitsPerPixel { get { return 2 * orthographicSize / Screen.height; } }
+        float unitsPerPixel { get { return 20f / Screen.height; } }
 
         // z is the depth below the camera.
         public Vector3 ScreenToWorldPoint(Vector3 p)
@@ -38,7 +36,7 @@ namespace UnityEngine
         Dictionary<string, float> m_floats = new Dictionary<string, float>();
 
         public Material() { }
-        public Material(Material source) { m_floats = new Dictionary<string, float>(source.m_floats); }
+        internal Material(Material source) { m_floats = new Dictionary<string, float>(source.m_floats); }
 
         public void SetFloat(string propertyName, float value) { m_floats[propertyName] = value; }
         public float GetFloat(string propertyName) { float v; m_floats.TryGetValue(propertyName, out v); return v; }
@@ -64,18 +62,11 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        public float startWidth, endWidth;
-        public Vector3[] positions = new Vector3[2];
+        internal float m_startWidth, m_endWidth;
+        internal Vector3 m_start, m_end;
 
-        public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-        public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-
-        internal override Component CloneTo(GameObject g)
-        {
-            LineRenderer r = (LineRenderer) base.CloneTo(g);
-            r.positions = (Vector3[]) positions.Clone();
-            return r;
-        }
+        public void SetWidth(float start, float end) { m_startWidth = start; m_endWidth = end; }
+        public void SetPosition(int index, Vector3 position) { if (index == 0) m_start = position; else m_end = position; }
     }
 
     public class ParticleEmitter : Component
