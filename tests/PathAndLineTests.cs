@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -36,9 +37,7 @@ public class PathAndLineTests
         Assert.Equal(new[] { Node(-5, -3), Node(5, 3) }, Node(-5, 3).GetConnections().ToArray());
         Assert.Equal(new[] { Node(-5, 3), Node(5, -3) }, Node(-5, -3).GetConnections().ToArray());
 
-        GameObject e = null;
-        foreach (GameObject g in Engine.objects)
-            if (g.name == "Enemy") e = g;
+        GameObject e = Engine.objects.First(g => g.name == "Enemy");
         e.active = true;
         AiPathFinder finder = (AiPathFinder) e.GetComponent(typeof(AiPathFinder));
         List<Vector3> path = Search(finder, new Vector3(0, 1, -8));

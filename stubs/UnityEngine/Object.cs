@@ -1,6 +1,7 @@
 // Stands in for the engine: objects, game objects, components and transforms, as the scripts use them.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -18,22 +19,26 @@ namespace UnityEngine
         public override bool Equals(object o) { return ReferenceEquals(this, o); }
         public override int GetHashCode() { return base.GetHashCode(); }
 
-        public static Object FindObjectOfType(Type type)
-        {
-            Object[] found = FindObjectsOfType(type);
-            return found.Length > 0 ? found[0] : null;
-        }
+        public static Object FindObjectOfType(Type type) { return Found(type).FirstOrDefault(); }
+
+        public static Object[] FindObjectsOfType(Type type) { return (Object[]) Typed(type, Found(type)); }
 
         // Only components of active objects in the loaded scene are found.
-        public static Object[] FindObjectsOfType(Type type)
+        static IEnumerable<Component> Found(Type type)
         {
-            List<Component> found = new List<Component>();
             foreach (GameObject g in Engine.s_objects)
                 if (g.active && !g.m_destroyed)
-                    found.AddRange(g.GetComponents(type));
-            Array result = Array.CreateInstance(type, found.Count);
-            Array.Copy(found.ToArray(), result, found.Count);
-            return (Object[]) result;
+                    foreach (Component c in g.m_components)
+                        if (type.IsInstanceOfType(c)) yield return c;
+        }
+
+        // An array of the asked type, so that casts such as (AI[]) hold.
+        internal static Array Typed(Type type, IEnumerable<Component> found)
+        {
+            Component[] all = found.ToArray();
+            Array result = Array.CreateInstance(type, all.Length);
+            Array.Copy(all, result, all.Length);
+            return result;
         }
 
         public static Object Instantiate(Object original)
@@ -93,10 +98,7 @@ namespace UnityEngine
 
         public Component[] GetComponents(Type type)
         {
-            List<Component> found = m_components.FindAll(type.IsInstanceOfType);
-            Array result = Array.CreateInstance(type, found.Count);
-            Array.Copy(found.ToArray(), result, found.Count);
-            return (Component[]) result;
+            return (Component[]) Typed(type, m_components.FindAll(type.IsInstanceOfType));
         }
 
         public Component AddComponent(Type type)

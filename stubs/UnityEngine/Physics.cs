@@ -92,14 +92,7 @@ namespace UnityEngine
             return false;
         }
 
-        internal static List<Collider> Colliders()
-        {
-            List<Collider> all = new List<Collider>();
-            foreach (GameObject g in Engine.s_objects)
-                if (g.active && !g.m_destroyed)
-                    all.AddRange((Collider[]) g.GetComponents(typeof(Collider)));
-            return all;
-        }
+        internal static Collider[] Colliders() { return (Collider[]) Object.FindObjectsOfType(typeof(Collider)); }
 
         static bool Overlap(Collider a, Collider b)
         {
@@ -117,11 +110,11 @@ namespace UnityEngine
         {
             foreach (Rigidbody r in (Rigidbody[]) Object.FindObjectsOfType(typeof(Rigidbody)))
                 r.transform.position += r.velocity * dt;
-            List<Collider> all = Colliders();
+            Collider[] all = Colliders();
             HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
-            for (int i = 0; i < all.Count; i++)
+            for (int i = 0; i < all.Length; i++)
             {
-                for (int j = i + 1; j < all.Count; j++)
+                for (int j = i + 1; j < all.Length; j++)
                 {
                     Collider a = all[i], b = all[j];
                     if (!(a.isTrigger || b.isTrigger) || a.gameObject == b.gameObject || !a.gameObject.active
