@@ -49,7 +49,7 @@ public static class Scenes
         Shell s = Add<Shell>(g);
         s.m_gameInfoPrefab = GameInfoPrefab();
         s.m_skin = new GUISkin();
-        s.m_titleString = "TRI";
+        s.m_titleString = "Top-down shooter";
         s.m_subtitleString = "The last triangle";
         s.m_aboutTitleString = "The story";
         s.m_aboutSubtitleString = "So far";
@@ -57,7 +57,7 @@ public static class Scenes
         s.m_quitString = "Quit";
         s.m_aboutButtonString = "Onward";
         s.m_victoryString = "Victory";
-        s.m_victoryCaption = "TRI is free";
+        s.m_victoryCaption = "The world is free";
         s.m_victoryButtonString = "The end";
         s.m_titleRect = new Rect(400, 100, 360, 60);
         s.m_subtitleRect = new Rect(400, 170, 360, 40);
