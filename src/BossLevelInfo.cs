@@ -166,7 +166,8 @@ public class BossLevelInfo : LevelInfo
                             m_playerSpawnedAt = Time.time;
                             // StartBossMusic is only called when the boss intro is shown, so the
                             // music restarts each time the taunt is shown.
-                            game.StartBossMusic();
+                            if (game)
+                                game.StartBossMusic();
                         }
                     }
                 }
