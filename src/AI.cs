@@ -95,20 +95,20 @@ public class AI: MonoBehaviour {
 			// now. m_retargetT 0 keeps the old spot and 1 tracks fully.
 			Vector3 target = Vector3.Lerp(m_targetPosition, p.transform.position, m_retargetT);
 
-			Vector3 v1 = (target - transform.position);
-			// v2 and v3 are the cone's edges, rotated half the cone each way about the vertical.
+			Vector3 toTarget = (target - transform.position);
+			// edgeA and edgeB are the cone's edges, each turned half the cone about the vertical.
 			// The line is drawn from zero width at the enemy to the gap between the edge ends.
-			Quaternion q1 = Quaternion.AngleAxis(cone * -0.5f, Vector3.up);
-			Vector3 v2 = q1 * v1;
-			Vector3 v5 = transform.position + v2;
+			Quaternion rotA = Quaternion.AngleAxis(cone * -0.5f, Vector3.up);
+			Vector3 edgeA = rotA * toTarget;
+			Vector3 endA = transform.position + edgeA;
 
-			Quaternion q2 = Quaternion.AngleAxis(cone * 0.5f, Vector3.up);
-			Vector3 v3 = q2 * v1;
-			Vector3 v4 = transform.position + v3;
+			Quaternion rotB = Quaternion.AngleAxis(cone * 0.5f, Vector3.up);
+			Vector3 edgeB = rotB * toTarget;
+			Vector3 endB = transform.position + edgeB;
 
-			m_lineRenderer.SetWidth(0, Vector3.Distance(v5, v4));
+			m_lineRenderer.SetWidth(0, Vector3.Distance(endA, endB));
 			m_lineRenderer.SetPosition(0, transform.position);
-			m_lineRenderer.SetPosition(1, v5 + (v4 - v5) * 0.5f);
+			m_lineRenderer.SetPosition(1, endA + (endB - endA) * 0.5f);
 
 			// The threshold is picked per aim, so shot timing varies. t is clamped to 1, so a
 			// threshold above 1 is never reached.
@@ -118,9 +118,9 @@ public class AI: MonoBehaviour {
 
 				// The bullet direction is random inside the current cone, so a narrower cone at
 				// firing gives a tighter shot.
-				Vector3 v = Vector3.Slerp(v2, v3, Random.Range(0f, 1f));
+				Vector3 bulletDir = Vector3.Slerp(edgeA, edgeB, Random.Range(0f, 1f));
 
-				Bullet b = (Bullet)Instantiate(m_bulletPrefab, transform.position, Quaternion.LookRotation(v));
+				Bullet b = (Bullet)Instantiate(m_bulletPrefab, transform.position, Quaternion.LookRotation(bulletDir));
 				b.SetPlayerOwned(false);
 				m_audioSource.PlayOneShot(m_shootSounds[Random.Range(0, m_shootSounds.Length)]);
 
