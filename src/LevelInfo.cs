@@ -66,11 +66,11 @@ public class LevelInfo : MonoBehaviour
 					Player player = (Player) FindObjectOfType(typeof(Player));
 					if (player)
 					{
-						Vector3 start = new Vector3(1,1,1);
-						Vector3 end = new Vector3(50,1,50);
+						Vector3 normalScale = new Vector3(1,1,1);
+						Vector3 bigScale = new Vector3(50,1,50);
 						// While fading into play the player shrinks from 50x to normal scale, with
 						// 50x at lerp 0.
-						player.transform.localScale = Vector3.Lerp(end, start, lerp);
+						player.transform.localScale = Vector3.Lerp(bigScale, normalScale, lerp);
 					}
 				}
 				
