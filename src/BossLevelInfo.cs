@@ -49,16 +49,16 @@ public class BossLevelInfo : LevelInfo
             {
                 // Fade progress runs 0 to 1 over m_stateChangeDuration; at 1 the pending state is
                 // committed, so this GUI pass also drives the state machine.
-                float delay = (Time.time - m_stateRequestedAt) / m_stateChangeDuration;
-                delay = Mathf.Clamp(delay, 0.0f, 1.0f);
+                float lerp = (Time.time - m_stateRequestedAt) / m_stateChangeDuration;
+                lerp = Mathf.Clamp(lerp, 0.0f, 1.0f);
                 // Alpha is 1 - t*t, so at t = 0.5 the overlay is still 0.75 opaque and clears
                 // quickly near the end.
-                Color fadeColor = new Color(1.0f, 1.0f, 1.0f, 1.0f-delay*delay);
+                Color fadeColor = new Color(1.0f, 1.0f, 1.0f, 1.0f-lerp*lerp);
                 GUI.color = fadeColor;
                 Rect whiteRect = new Rect(0, 0, Screen.width, Screen.height);
                 GUI.Box(whiteRect, "");
                 GUI.color = Color.white;
-                if (delay >= 1.0f)
+                if (lerp >= 1.0f)
                 {
                     m_state = m_nextState;
                     m_nextState = LevelState.NoState;
@@ -73,14 +73,14 @@ public class BossLevelInfo : LevelInfo
         else if (m_state == LevelState.DelayVictory &&
                  m_nextState == LevelState.ExitLevel)
         {
-            float delay = (Time.time - m_stateRequestedAt) / m_stateChangeDuration;
-            delay = Mathf.Clamp(delay, 0.0f, 1.0f);
-            Color fadeColor = new Color(1.0f, 1.0f, 1.0f, delay);
+            float lerp = (Time.time - m_stateRequestedAt) / m_stateChangeDuration;
+            lerp = Mathf.Clamp(lerp, 0.0f, 1.0f);
+            Color fadeColor = new Color(1.0f, 1.0f, 1.0f, lerp);
             GUI.color = fadeColor;
             Rect whiteRect = new Rect(0, 0, Screen.width, Screen.height);
             GUI.Box(whiteRect, "");
             GUI.color = Color.white;
-            if (delay >= 1.0f)
+            if (lerp >= 1.0f)
             {
                 m_state = m_nextState;
                 m_nextState = LevelState.NoState;
@@ -89,15 +89,15 @@ public class BossLevelInfo : LevelInfo
         else if (m_nextState != LevelState.NoState)
         {
             // hurry up and reach new state
-            float delay = (Time.time - m_stateRequestedAt) / m_stateChangeDuration;
-            delay = Mathf.Clamp(delay, 0.0f, 1.0f);
+            float lerp = (Time.time - m_stateRequestedAt) / m_stateChangeDuration;
+            lerp = Mathf.Clamp(lerp, 0.0f, 1.0f);
             // Squared alpha fades in slowly at first: at t = 0.5 it is only 0.25 opaque.
-            Color fadeColor = new Color(1.0f, 1.0f, 1.0f, delay*delay);
+            Color fadeColor = new Color(1.0f, 1.0f, 1.0f, lerp*lerp);
             GUI.color = fadeColor;
             Rect whiteRect = new Rect(0, 0, Screen.width, Screen.height);
             GUI.Box(whiteRect, "");
             GUI.color = Color.white;
-            if (delay >= 1.0f)
+            if (lerp >= 1.0f)
             {
                 m_state = m_nextState;
                 m_nextState = LevelState.NoState;
@@ -238,9 +238,9 @@ public class BossLevelInfo : LevelInfo
         // from the state-change fade.
         if (m_state == LevelState.Intro)
         {
-            float delay = (Time.time - m_loadedAt) / m_introFadeTime;
-            delay = Mathf.Clamp(delay, 0.0f, 1.0f);
-            Color fadeColor = new Color(1.0f, 1.0f, 1.0f, 1.0f-delay*delay);
+            float lerp = (Time.time - m_loadedAt) / m_introFadeTime;
+            lerp = Mathf.Clamp(lerp, 0.0f, 1.0f);
+            Color fadeColor = new Color(1.0f, 1.0f, 1.0f, 1.0f-lerp*lerp);
             GUI.color = fadeColor;
             Rect whiteRect = new Rect(0, 0, Screen.width, Screen.height);
             GUI.Box(whiteRect, "");
@@ -251,9 +251,9 @@ public class BossLevelInfo : LevelInfo
         // last so it covers all other GUI.
         if (m_nextState == LevelState.RetryLevel)
         {
-            float delay = (Time.time - m_stateRequestedAt) / m_introFadeTime;
-            delay = Mathf.Clamp(delay, 0.0f, 1.0f);
-            Color fadeColor = new Color(1.0f, 1.0f, 1.0f, delay*delay);
+            float lerp = (Time.time - m_stateRequestedAt) / m_introFadeTime;
+            lerp = Mathf.Clamp(lerp, 0.0f, 1.0f);
+            Color fadeColor = new Color(1.0f, 1.0f, 1.0f, lerp*lerp);
             GUI.color = fadeColor;
             Rect whiteRect = new Rect(0, 0, Screen.width, Screen.height);
             GUI.Box(whiteRect, "");
@@ -310,8 +310,8 @@ public class BossLevelInfo : LevelInfo
             // Escape counts as a hit to the player, only when no state change is pending.
             if (m_nextState == LevelState.NoState && Input.GetKeyDown(KeyCode.Escape))
             {
-                Player playerThatNeedsNoName = (Player) FindObjectOfType(typeof(Player));
-                playerThatNeedsNoName.TakeHit();
+                Player player = (Player) FindObjectOfType(typeof(Player));
+                player.TakeHit();
             }
             break;
             
