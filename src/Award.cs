@@ -24,19 +24,19 @@ public class Award: MonoBehaviour {
 
 		int drift = (int)(m_driftDistance * t);
 
-		Vector2 vTmp = Camera.main.WorldToScreenPoint(transform.position);
+		Vector2 screenPoint = Camera.main.WorldToScreenPoint(transform.position);
 		// GUI y runs downward while screen y runs upward, hence Screen.height minus the point. The
 		// drift moves the label up as t grows.
-		Rect v = new Rect(vTmp.x - m_width / 2, Screen.height - (vTmp.y - m_height / 2 + drift), m_width, m_height);
+		Rect rect = new Rect(screenPoint.x - m_width / 2, Screen.height - (screenPoint.y - m_height / 2 + drift), m_width, m_height);
 
 		// Shifts the rect back inside the screen when it overlaps an edge. For example, x = -20
 		// gives a shift of +20.
-		int xShift = (int)(Mathf.Max(0, 0 - v.x) + Mathf.Min(0, Screen.width - (v.x + v.width)));
-		int yShift = (int)(Mathf.Max(0, 0 - v.y) + Mathf.Min(0, Screen.height - (v.y + v.height)));
+		int xShift = (int)(Mathf.Max(0, 0 - rect.x) + Mathf.Min(0, Screen.width - (rect.x + rect.width)));
+		int yShift = (int)(Mathf.Max(0, 0 - rect.y) + Mathf.Min(0, Screen.height - (rect.y + rect.height)));
 
-		v = new Rect(v.x + xShift, v.y + yShift, v.width, v.height);
+		rect = new Rect(rect.x + xShift, rect.y + yShift, rect.width, rect.height);
 
-		GUI.Label(v, m_text, m_skin.GetStyle("Award"));
+		GUI.Label(rect, m_text, m_skin.GetStyle("Award"));
 
 		if (t >= 1) {
 			Destroy(gameObject);
