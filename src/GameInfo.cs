@@ -219,7 +219,7 @@ public class GameInfo : MonoBehaviour
             Player player = (Player) FindObjectOfType(typeof(Player));
             if (player)
             {
-                if (m_maxLevel == 27)
+                if (m_maxLevel == GetFinalLevel())
                 {
                     // The award is placed 2.5 units ahead of the player on z; no award appears if
                     // no Player is found.
