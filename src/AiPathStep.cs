@@ -18,9 +18,9 @@ public class AiPathStep {
 			return node.GetConnections();
 		} else { //if a match node, return all nodes that are _not_ blocked from here
 			ArrayList r = new ArrayList();
-			AiPathNode[] connections = (AiPathNode[])GameObject.FindObjectsOfType(typeof(AiPathNode));
+			AiPathNode[] nodes = (AiPathNode[])GameObject.FindObjectsOfType(typeof(AiPathNode));
 
-			foreach (AiPathNode n in connections) {
+			foreach (AiPathNode n in nodes) {
 				if (!Physics.CheckCapsule(position, n.transform.position, AI.s_entityRadius, ~(1<<8))) {
 					r.Add(n);
 				}
